@@ -318,7 +318,7 @@ public class SaveAndLoad : MonoBehaviour
 
     public string GetSaveString()
     {
-        string saveString = string.Empty;
+        string saveString = DataManager.Instance.currentGold.ToString();
 
         return saveString;
     }

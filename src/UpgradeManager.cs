@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class UpgradeManager : MonoBehaviour
+{
+    public static float upgrade_increaseGetBoxCardAmount;
+}
