@@ -23,15 +23,20 @@ public static class Game
     }
 
     /// <summary>Runs the commands and returns what they printed.</summary>
-    public static string Do(params string[] commands)
+    public static string Do(params string[] commands) => Capture(() =>
+    {
+        foreach (string command in commands)
+            Program.Execute(command);
+    });
+
+    public static string Capture(Action action)
     {
         var output = new StringWriter();
         TextWriter console = Console.Out;
         Console.SetOut(output);
         try
         {
-            foreach (string command in commands)
-                Program.Execute(command);
+            action();
         }
         finally
         {
