@@ -40,28 +40,11 @@ namespace UnityEngine
 
         public override int GetHashCode() => base.GetHashCode();
 
-        public override string ToString() => name;
-
         public static GameObject Instantiate(GameObject original, Transform parent = null) => Host.Clone(original, parent);
 
-        public static void Destroy(Object obj)
-        {
-            if (obj is GameObject go)
-            {
-                Host.DestroyTree(go);
-            }
-            else if (obj is Component c)
-            {
-                c.destroyed = true;
-                c.gameObject.components.Remove(c);
-            }
-            else if (obj != null)
-            {
-                obj.destroyed = true;
-            }
-        }
+        public static void Destroy(GameObject obj) => Host.DestroyTree(obj);
 
-        public static void DestroyObject(Object obj) => Destroy(obj);
+        public static void DestroyObject(GameObject obj) => Destroy(obj);
 
         // The host starts one scene per run, so nothing is unloaded that this would keep.
         public static void DontDestroyOnLoad(Object target)
