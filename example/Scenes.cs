@@ -69,6 +69,9 @@ public static class Scenes
                 cards.cardInfo_statLines_upgradable[i] = Make("Upgradable", cards.cardInfo_statLines[i].transform);
         }
         Fill(cards, info, field => field.StartsWith("cardInfo_"));
+        Nest(cards.cardInfo_weaponImageGB, cards.cardInfo_weaponImage, cards.cardInfo_currentWeaponLevelText, cards.cardInfo_currentWeaponPossessCardText, cards.cardInfo_currentWeaponPossessCardGuage);
+        Nest(cards.cardInfo_towerImageGB, cards.cardInfo_towerImage, cards.cardInfo_currentTowerLevelText, cards.cardInfo_currentTowerPossessCardText, cards.cardInfo_currentTowerPossessCardGuage);
+        Nest(cards.cardInfo_skillLine, cards.cardInfo_skillExplanation, cards.cardInfo_skillTypeText, cards.cardInfo_coolTimeAmountText);
         Btn("CloseCardInfoButton", info, () => cards.CloseCardInfo());
         cards.unlockPurchasePanel = Make("UnlockPurchasePanel", cards.transform, false);
         cards.unlockSlotPrice = new[] { 50, 100, 150, 200 };
@@ -100,6 +103,8 @@ public static class Scenes
         box.showNextCardButtonGB = Btn("NextCardButton", panel, () => box.ShowCardInfo());
         box.closeBoxPanelButtonGB = Btn("CloseBoxButton", panel, () => box.CloseBoxPanel());
         Fill(box, box.boxCard.transform);
+        Nest(box.weaponCardBGImageGB, box.weaponCardImage);
+        Nest(box.towerCardBGImageGB, box.towerCardImage);
         box.green = new Color(0, 1, 0);
         box.purple = new Color(0.5f, 0, 1);
         box.chooseWhichCard = new[]
@@ -261,6 +266,13 @@ public static class Scenes
             if (field.GetValue(comp) is UnityEngine.Object asset && !(asset is Component))
                 asset.name = field.Name;
         }
+    }
+
+    // Puts the parts that a panel shows or hides with it under it.
+    static void Nest(GameObject panel, params Component[] parts)
+    {
+        foreach (Component part in parts)
+            part.transform.SetParent(panel.transform);
     }
 
     static AudioClip[] Clips(string name, int count) => Enumerable.Range(0, count).Select(i => new AudioClip { name = name + i }).ToArray();
