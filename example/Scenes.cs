@@ -23,7 +23,7 @@ public static class Scenes
         }
         Host.LoadScene(name, build);
         setup?.Invoke();
-        Host.Run(0);
+        Host.Run(1 / 60f);
         return true;
     }
 

@@ -372,7 +372,11 @@ namespace UnityEngine
 
         public void PlayDelayed(float delay) => playTime = Time.unscaledTime + delay;
 
-        public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f) => Host.Print("Sound: " + oneShot?.name + " volume " + (volume * volumeScale).ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
+        public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f) => Report("Sound", oneShot, volume * volumeScale);
+
+        // One console line per sound or music start.
+        internal static void Report(string kind, AudioClip played, float playedVolume) =>
+            Host.Print(kind + ": " + played?.name + " volume " + playedVolume.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
     }
 
     public class Animator : Behaviour
