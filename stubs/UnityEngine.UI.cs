@@ -40,7 +40,13 @@ namespace UnityEngine.UI
     public class Image : Graphic
     {
         public Sprite sprite;
-        public float fillAmount = 1f;
+        private float fill = 1f;
+
+        public float fillAmount
+        {
+            get { return fill; }
+            set { fill = Mathf.Clamp(value, 0f, 1f); }
+        }
 
         public void SetNativeSize()
         {
