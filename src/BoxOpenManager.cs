@@ -112,9 +112,9 @@ public class BoxOpenManager : MonoBehaviour {
         switch (kindOfBox)
         {
             case 0:
-                finalIngameBoxTable = ingameBoxTable;
                 for(int i=0;i<finalIngameBoxTable.Length;++i)
                 {
+                    finalIngameBoxTable[i] = new DropCard { dropRarity = ingameBoxTable[i].dropRarity, totalDropCards = ingameBoxTable[i].totalDropCards };
                     finalIngameBoxTable[i].totalDropCards += (int)UpgradeManager.upgrade_increaseGetBoxCardAmount;
                 }
                 SetWhichCardAndHowMany(2, 3, gemAppearRatio[kindOfBox], ref finalIngameBoxTable);
@@ -396,6 +396,7 @@ public class BoxOpenManager : MonoBehaviour {
         }
     }
 
+    [System.Serializable]
     public class DecideRarity
     {
         public int dropRarity;

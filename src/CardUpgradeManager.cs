@@ -809,7 +809,7 @@ public class CardUpgradeManager : MonoBehaviour
                     cardInfo_statLines_upgradable[0].SetActive(true);
                     cardInfo_statNumber[0].text = CardInfoManager.Instance.CurrentTowerDamage(cardNumber).ToString("0.#") + "<color=#F00085FF> +" +
                         CardInfoManager.Instance.NextLevelUpIncreaseTowerDamage(cardNumber).ToString("0.#") + "</color>";
-                    cardInfo_statNumber[1].text = twr.shootDelay.ToString("0.#");
+                    cardInfo_statNumber[1].text = twr.shootDelay.ToString("0.#") + "/s";
                     if (twr.shootType == 0)
                     {
                         cardInfo_statNumber[2].text = "조준";

@@ -29,6 +29,7 @@ public class MeleeEnemy : Enemy
         // The goal band is 0.25 units tall. With the default -2.3, non-boss goals fall between
         // -2.3 and -2.05.
         maxY = minimumGoalY + 0.25f;
+        cantAttack = false;
         StartCoroutine(MovePosition());
     }
 

@@ -82,6 +82,13 @@ public class BattleSceneTests
         Assert.True(highest > -2.05f);
         Assert.Equal(0, Count(output, "enemyMeleeAttackClip"));
         Assert.Contains("enemyMeleeAttackClip", Game.Do("run 5"));
+
+        // Put back into the pool in the middle of a knockback, it attacks again when it is reused.
+        enemy.KnockBack(1);
+        Game.Do("run 0.05");
+        enemy.gameObject.SetActive(false);
+        Assert.Same(enemy.gameObject, Spawn("EnemyObjectPooler", "Melee", 0, 6));
+        Assert.Contains("enemyMeleeAttackClip", Game.Do("run 8"));
     }
 
     [Fact]

@@ -37,6 +37,12 @@ public class MainSceneTests
         Assert.False(box.boxOpenPanel.activeSelf);
         Assert.Equal(0, box.resultCardContent.childCount);
         Assert.Equal(Data.currentGem.ToString(), Game.Find<MainManager>("MainManager").gemText.text);
+
+        // The upgrade's bonus goes to a copy of the item box's table, so the table stays as set.
+        UpgradeManager.upgrade_increaseGetBoxCardAmount = 5;
+        Game.Do("click ItemBoxButton", "click ItemBoxButton");
+        UpgradeManager.upgrade_increaseGetBoxCardAmount = 0;
+        Assert.Equal(new[] { 10, 15 }, box.ingameBoxTable.Select(drop => drop.totalDropCards));
     }
 
     [Fact]
