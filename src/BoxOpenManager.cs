@@ -167,7 +167,7 @@ public class BoxOpenManager : MonoBehaviour {
             }
             else
             {
-                eachDropCardCount[i] = (int)Mathf.Min( (((float)totalDropCardCount / (float)(cardCount - cardStartIndex)) * Random.Range(0.5f, 1.5f)), (remainingDropCardCount - (cardCount - i)));
+                eachDropCardCount[i] = (int)Mathf.Min((float)totalDropCardCount / (cardCount - cardStartIndex) * Random.Range(0.5f, 1.5f), remainingDropCardCount - (cardCount - i));
                 remainingDropCardCount -= eachDropCardCount[i];
             }
         }
@@ -237,8 +237,7 @@ public class BoxOpenManager : MonoBehaviour {
 
             if (currentShowingCardCount == 0 && gemAppear == true)
             {
-                int gemValue = 0;
-                 gemValue = Random.Range((int)((float)getGemAverage[kindOfBoxNumber] * 0.6f), (int)((float)getGemAverage[kindOfBoxNumber] * 1.4f));
+                int gemValue = Random.Range((int)(getGemAverage[kindOfBoxNumber] * 0.6f), (int)(getGemAverage[kindOfBoxNumber] * 1.4f));
 
                 newIcon.SetActive(false);
                 weaponCardBGImageGB.SetActive(true);
@@ -279,7 +278,7 @@ public class BoxOpenManager : MonoBehaviour {
                         cardTitleText.color = green;
                         cardCurrentLevelText.text = "LV." + (DataManager.Instance.weaponCardLevel[whichWeapon] + 1);
                         cardCurrentPossessText.text = string.Empty + DataManager.Instance.weaponCardCurrentPossessNumber[whichWeapon] + "/" + CardInfoManager.Instance.needCardNumber[DataManager.Instance.weaponCardLevel[whichWeapon]];
-                        cardCurrentPossessGuage.fillAmount = (float)DataManager.Instance.weaponCardCurrentPossessNumber[whichWeapon] / (float)CardInfoManager.Instance.needCardNumber[DataManager.Instance.weaponCardLevel[whichWeapon]];
+                        cardCurrentPossessGuage.fillAmount = (float)DataManager.Instance.weaponCardCurrentPossessNumber[whichWeapon] / CardInfoManager.Instance.needCardNumber[DataManager.Instance.weaponCardLevel[whichWeapon]];
 
                         cardCurrentPossessGuageBG.sprite = weaponPossessGuageBGSprite;
                         cardCurrentPossessGuage.sprite = weaponPossessGuageFGSprite;
@@ -306,7 +305,7 @@ public class BoxOpenManager : MonoBehaviour {
                         cardTitleText.color = purple;
                         cardCurrentLevelText.text = "LV." + (DataManager.Instance.towerCardLevel[whichTower] + 1);
                         cardCurrentPossessText.text = string.Empty + DataManager.Instance.towerCardCurrentPossessNumber[whichTower] + "/" + (CardInfoManager.Instance.needCardNumberForTower[DataManager.Instance.towerCardLevel[whichTower]]);
-                        cardCurrentPossessGuage.fillAmount = ((float)DataManager.Instance.towerCardCurrentPossessNumber[whichTower] / (float)CardInfoManager.Instance.needCardNumberForTower[DataManager.Instance.towerCardLevel[whichTower]]);
+                        cardCurrentPossessGuage.fillAmount = (float)DataManager.Instance.towerCardCurrentPossessNumber[whichTower] / CardInfoManager.Instance.needCardNumberForTower[DataManager.Instance.towerCardLevel[whichTower]];
 
                         cardCurrentPossessGuageBG.sprite = towerPossessGuageBGSprite;
                         cardCurrentPossessGuage.sprite = towerPossessGuageFGSprite;

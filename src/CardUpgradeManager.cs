@@ -230,7 +230,7 @@ public class CardUpgradeManager : MonoBehaviour
                     cardRef[i].priceText.text = weaponUpgradePrice[i].ToString();
 
                     cardRef[i].cardPossessText.text = "" + cardCurrentPossessNumber[i] + "/" + CardInfoManager.Instance.needCardNumber[cardLevel[i]];
-                    cardRef[i].cardPossessGuage.fillAmount = (float)cardCurrentPossessNumber[i] / (float)CardInfoManager.Instance.needCardNumber[cardLevel[i]];
+                    cardRef[i].cardPossessGuage.fillAmount = (float)cardCurrentPossessNumber[i] / CardInfoManager.Instance.needCardNumber[cardLevel[i]];
 
                     cardRef[i].newCard.SetActive(!DataManager.Instance.notNewWeaponcard[i]);
                 }
@@ -240,7 +240,7 @@ public class CardUpgradeManager : MonoBehaviour
                     cardRef[i].priceText.text = towerUpgradePrice[i].ToString();
 
                     cardRef[i].cardPossessText.text = "" + cardCurrentPossessNumber[i] + "/" + CardInfoManager.Instance.needCardNumberForTower[cardLevel[i]];
-                    cardRef[i].cardPossessGuage.fillAmount = (float)cardCurrentPossessNumber[i] / (float)CardInfoManager.Instance.needCardNumberForTower[cardLevel[i]];
+                    cardRef[i].cardPossessGuage.fillAmount = (float)cardCurrentPossessNumber[i] / CardInfoManager.Instance.needCardNumberForTower[cardLevel[i]];
 
                     cardRef[i].newCard.SetActive(!DataManager.Instance.notNewTowercard[i]);
                 }
@@ -719,7 +719,7 @@ public class CardUpgradeManager : MonoBehaviour
             cardInfo_currentWeaponLevelText.text = "" + (DataManager.Instance.weaponCardLevel[cardNumber] + 1);
             cardInfo_currentWeaponPossessCardText.text = "" + DataManager.Instance.weaponCardCurrentPossessNumber[cardNumber] + "/" +
                 CardInfoManager.Instance.needCardNumber[DataManager.Instance.weaponCardLevel[cardNumber]];
-            cardInfo_currentWeaponPossessCardGuage.fillAmount = (float)DataManager.Instance.weaponCardCurrentPossessNumber[cardNumber] / (float)CardInfoManager.Instance.needCardNumber[DataManager.Instance.weaponCardLevel[cardNumber]];
+            cardInfo_currentWeaponPossessCardGuage.fillAmount = (float)DataManager.Instance.weaponCardCurrentPossessNumber[cardNumber] / CardInfoManager.Instance.needCardNumber[DataManager.Instance.weaponCardLevel[cardNumber]];
 
             for (int i = 0; i < cardInfo_statLines.Length; i++)
             {
@@ -781,7 +781,7 @@ public class CardUpgradeManager : MonoBehaviour
             cardInfo_currentTowerLevelText.text = "" + (DataManager.Instance.towerCardLevel[cardNumber] + 1);
             cardInfo_currentTowerPossessCardText.text = "" + DataManager.Instance.towerCardCurrentPossessNumber[cardNumber] + "/" +
                 CardInfoManager.Instance.needCardNumberForTower[DataManager.Instance.towerCardLevel[cardNumber]];
-            cardInfo_currentTowerPossessCardGuage.fillAmount = (float)DataManager.Instance.towerCardCurrentPossessNumber[cardNumber] / (float)CardInfoManager.Instance.needCardNumberForTower[DataManager.Instance.towerCardLevel[cardNumber]];
+            cardInfo_currentTowerPossessCardGuage.fillAmount = (float)DataManager.Instance.towerCardCurrentPossessNumber[cardNumber] / CardInfoManager.Instance.needCardNumberForTower[DataManager.Instance.towerCardLevel[cardNumber]];
 
             for (int i = 0; i < 3; i++)
             {

@@ -128,17 +128,15 @@ public class MeleeEnemy : Enemy
 
     public override IEnumerator KnockBackExcution(float knockbackAmount)
     {
-        float tempVal = knockbackAmount;
-
-        while (tempVal > 0)
+        while (knockbackAmount > 0)
         {
             // Speed grows with the remaining distance to the power 1.5, with a floor of 0.5 so the
             // end of the push does not crawl. Each frame subtracts exactly what it moves, so the
             // total travel is the knockback amount plus at most one frame's overshoot.
-            float interpolation = Mathf.Pow(Mathf.Max(tempVal, 0.5f), 1.5f);
+            float interpolation = Mathf.Pow(Mathf.Max(knockbackAmount, 0.5f), 1.5f);
 
             this.transform.Translate(Vector3.up * Time.deltaTime * interpolation * 2.5f);
-            tempVal -= Time.deltaTime * interpolation * 2.5f;
+            knockbackAmount -= Time.deltaTime * interpolation * 2.5f;
             yield return null;
         }
         cantAttack=false;

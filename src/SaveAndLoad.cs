@@ -114,8 +114,7 @@ public class SaveAndLoad : MonoBehaviour
         if (ObscuredPrefs.HasKey("sysString"))
         {
             currentDate = UnbiasedTime.Instance.Now();
-            long temp = Convert.ToInt64(ObscuredPrefs.GetString("sysString"));
-            System.DateTime oldDate = DateTime.FromBinary(temp);
+            System.DateTime oldDate = DateTime.FromBinary(Convert.ToInt64(ObscuredPrefs.GetString("sysString")));
 
             difference = currentDate.Subtract(oldDate);
 
