@@ -274,26 +274,26 @@ public class CardUpgradeManager : MonoBehaviour
     {
         for (int i = 0; i < weaponCardRef.Length; i++)
         {
-            int tempVar = i;
+            int cardNum = i;
             if (weaponCardRef[i].cardButton != null)
             {
                 weaponCardRef[i].cardButton.onClick.RemoveAllListeners();
-                weaponCardRef[i].cardButton.onClick.AddListener(() => OpenCardSettingPanel(weaponCardRef[tempVar].cardSetting, tempVar, true));
-                weaponCardRef[i].infoButton.onClick.AddListener(() => OpenCardInfo(true, tempVar));
-                weaponCardRef[i].upgradeButton.onClick.AddListener(() => OpenCardInfo(true, tempVar));
-                weaponCardRef[i].useButton.onClick.AddListener(() => ReadyToChangeEquippedCard(true, tempVar));
+                weaponCardRef[i].cardButton.onClick.AddListener(() => OpenCardSettingPanel(weaponCardRef[cardNum].cardSetting, cardNum, true));
+                weaponCardRef[i].infoButton.onClick.AddListener(() => OpenCardInfo(true, cardNum));
+                weaponCardRef[i].upgradeButton.onClick.AddListener(() => OpenCardInfo(true, cardNum));
+                weaponCardRef[i].useButton.onClick.AddListener(() => ReadyToChangeEquippedCard(true, cardNum));
             }
         }
         for (int i = 0; i < towerCardRef.Length; i++)
         {
-            int tempVar = i;
+            int cardNum = i;
             if (towerCardRef[i].cardButton != null)
             {
                 towerCardRef[i].cardButton.onClick.RemoveAllListeners();
-                towerCardRef[i].cardButton.onClick.AddListener(() => OpenCardSettingPanel(towerCardRef[tempVar].cardSetting, tempVar, false));
-                towerCardRef[i].infoButton.onClick.AddListener(() => OpenCardInfo(false, tempVar));
-                towerCardRef[i].upgradeButton.onClick.AddListener(() => OpenCardInfo(false, tempVar));
-                towerCardRef[i].useButton.onClick.AddListener(() => ReadyToChangeEquippedCard(false, tempVar));
+                towerCardRef[i].cardButton.onClick.AddListener(() => OpenCardSettingPanel(towerCardRef[cardNum].cardSetting, cardNum, false));
+                towerCardRef[i].infoButton.onClick.AddListener(() => OpenCardInfo(false, cardNum));
+                towerCardRef[i].upgradeButton.onClick.AddListener(() => OpenCardInfo(false, cardNum));
+                towerCardRef[i].useButton.onClick.AddListener(() => ReadyToChangeEquippedCard(false, cardNum));
             }
         }
     }
@@ -371,17 +371,17 @@ public class CardUpgradeManager : MonoBehaviour
             {
                 if (DataManager.Instance.selectedTowerNum[i] >= 0)
                 {
-                    int tempVal = i;
+                    int slotNum = i;
                     towerCardRef[DataManager.Instance.selectedTowerNum[i]].cardButton.onClick.RemoveAllListeners();
-                    towerCardRef[DataManager.Instance.selectedTowerNum[i]].cardButton.onClick.AddListener(() => ChangeEquippedCard(false, tempVal, false));
+                    towerCardRef[DataManager.Instance.selectedTowerNum[i]].cardButton.onClick.AddListener(() => ChangeEquippedCard(false, slotNum, false));
                     towerCardRef[DataManager.Instance.selectedTowerNum[i]].cardGameObject.GetComponent<Animator>().SetBool("Changable", true);
                 }
                 else if (DataManager.Instance.selectedTowerNum[i] < 0 && DataManager.Instance.towerEquipable[i] && emptyTowerCards[i] != null)
                 {
-                    int tempVal = i;
+                    int slotNum = i;
                     Button btn = emptyTowerCards[i].GetComponentInChildren<Button>();
                     btn.onClick.RemoveAllListeners();
-                    btn.onClick.AddListener(() => ChangeEquippedCard(false, tempVal, true));
+                    btn.onClick.AddListener(() => ChangeEquippedCard(false, slotNum, true));
                 }
             }
         }
@@ -396,10 +396,10 @@ public class CardUpgradeManager : MonoBehaviour
 
         if (weapon)
         {
-            int tempVar = DataManager.Instance.selectedWeaponNum;
+            int weaponNum = DataManager.Instance.selectedWeaponNum;
             weaponCardRef[DataManager.Instance.selectedWeaponNum].cardButton.onClick.RemoveAllListeners();
-            weaponCardRef[DataManager.Instance.selectedWeaponNum].cardButton.onClick.AddListener(() => OpenCardSettingPanel(weaponCardRef[tempVar].cardSetting,
-                tempVar, true));
+            weaponCardRef[DataManager.Instance.selectedWeaponNum].cardButton.onClick.AddListener(() => OpenCardSettingPanel(weaponCardRef[weaponNum].cardSetting,
+                weaponNum, true));
 
             weaponCardRef[DataManager.Instance.selectedWeaponNum].cardGameObject.transform.SetParent(weaponPanel);
             weaponCardRef[DataManager.Instance.selectedWeaponNum].cardGameObject.transform.SetSiblingIndex(prevSiblingIndex);
@@ -433,10 +433,10 @@ public class CardUpgradeManager : MonoBehaviour
                 {
                     if (DataManager.Instance.selectedTowerNum[i] >= 0)
                     {
-                        int temp = DataManager.Instance.selectedTowerNum[i];
-                        towerCardRef[temp].cardButton.onClick.RemoveAllListeners();
-                        towerCardRef[temp].cardButton.onClick.AddListener(() => OpenCardSettingPanel(towerCardRef[temp].cardSetting,
-                            temp, false));
+                        int towerNum = DataManager.Instance.selectedTowerNum[i];
+                        towerCardRef[towerNum].cardButton.onClick.RemoveAllListeners();
+                        towerCardRef[towerNum].cardButton.onClick.AddListener(() => OpenCardSettingPanel(towerCardRef[towerNum].cardSetting,
+                            towerNum, false));
                     }
                 }
                 for (int i = 0; i < emptyTowerCards.Length; i++)
@@ -475,10 +475,10 @@ public class CardUpgradeManager : MonoBehaviour
                 {
                     if (DataManager.Instance.selectedTowerNum[i] >= 0)
                     {
-                        int temp = DataManager.Instance.selectedTowerNum[i];
-                        towerCardRef[temp].cardButton.onClick.RemoveAllListeners();
-                        towerCardRef[temp].cardButton.onClick.AddListener(() => OpenCardSettingPanel(towerCardRef[temp].cardSetting,
-                            temp, false));
+                        int towerNum = DataManager.Instance.selectedTowerNum[i];
+                        towerCardRef[towerNum].cardButton.onClick.RemoveAllListeners();
+                        towerCardRef[towerNum].cardButton.onClick.AddListener(() => OpenCardSettingPanel(towerCardRef[towerNum].cardSetting,
+                            towerNum, false));
                     }
                 }
 
@@ -616,11 +616,11 @@ public class CardUpgradeManager : MonoBehaviour
                 }
                 else
                 {
-                    int tempVal = i;
+                    int slotNum = i;
                     lockedTowerCards[i] = Instantiate(towerCard_locked, equippedPanel);
                     Button btn = lockedTowerCards[i].GetComponentInChildren<Button>();
                     btn.onClick.RemoveAllListeners();
-                    btn.onClick.AddListener(() => OpenUnlockSlotPurchasePanel(tempVal));
+                    btn.onClick.AddListener(() => OpenUnlockSlotPurchasePanel(slotNum));
                 }
             }
         }
@@ -1032,10 +1032,10 @@ public class CardUpgradeManager : MonoBehaviour
             Transform childTransform = searchTransform.GetChild(i);
             if (childTransform.name != descendantName && childTransform.childCount > 0)
             {
-                Transform temp = FindDescendentTransform(childTransform, descendantName);
-                if (temp != null)
+                Transform found = FindDescendentTransform(childTransform, descendantName);
+                if (found != null)
                 {
-                    returnTransform = temp;
+                    returnTransform = found;
                     break; // exit the for loop
                 }
             }

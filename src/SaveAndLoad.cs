@@ -303,8 +303,8 @@ public class SaveAndLoad : MonoBehaviour
 
         try
         {
-            string[] temp = savedData.Split('%');
-            DataManager.Instance.currentGold = (Money)temp[0];
+            string[] savedValues = savedData.Split('%');
+            DataManager.Instance.currentGold = (Money)savedValues[0];
         }
         catch (Exception e)
         {
