@@ -110,7 +110,7 @@ public class SaveAndLoad : MonoBehaviour
 
     public float CalculateDifferenceTime()
     {
-        //3. difference between now and last logout
+        // difference between now and last logout
         if (ObscuredPrefs.HasKey("sysString"))
         {
             currentDate = UnbiasedTime.Instance.Now();
@@ -130,7 +130,7 @@ public class SaveAndLoad : MonoBehaviour
 
     public void SaveDataByString()
     {
-        //save date
+        //save data
 
         ObscuredPrefs.SetString("SaveString", GetSaveString());
     }
@@ -138,7 +138,7 @@ public class SaveAndLoad : MonoBehaviour
 
     public void LoadDataByString()
     {
-        //load date
+        //load data
 
         LoadFromString(ObscuredPrefs.GetString("SaveString"));
     }
